@@ -24,7 +24,7 @@ public class CamController : MonoBehaviour
 
     public Vector3 offset;
 
-    private PlayerController playerController;
+    private MovePosController playerController;
 
     Vector3 desiredPosition = Vector3.zero;
     Vector3 camPosition = Vector3.zero;
@@ -54,7 +54,7 @@ public class CamController : MonoBehaviour
     {
         if(target != null)
         {
-            playerController = target.GetComponent<PlayerController>();
+            playerController = target.GetComponent<MovePosController>();
             if (target.GetComponent<Player>())
             {
                 target.GetComponent<Player>().playerCamera = GetComponent<Camera>();
@@ -145,7 +145,7 @@ public class CamController : MonoBehaviour
         }
     }
 
-    public void SetPlayerController(PlayerController pc)
+    public void SetPlayerController(MovePosController pc)
     {
         playerController = pc;
     }

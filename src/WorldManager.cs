@@ -142,7 +142,7 @@ public class WorldManager : MonoBehaviour
                 {
                     CamController cam = Camera.main.GetComponent<CamController>();
                     cam.target = player.transform;
-                    cam.SetPlayerController(player.GetComponent<PlayerController>());
+                    cam.SetPlayerController(player.GetComponent<MovePosController>());
                 }
                 else
                 {
