@@ -10,11 +10,14 @@ public class BaseSpawner : MonoBehaviour
     void Start()
     {
         rm = GameObject.Find("RoundManager").GetComponent<RoundManager>();
+        players.AddRange(FindObjectsOfType<Player>());
+        bases.AddRange(FindObjectsOfType<PlayerBase>());
         for (int i = 0; i < players.Count; i++)
         {
             // The upper bound is exclusive, so the index always falls inside the list.
             int random = Random.Range(0, bases.Count);
-            players[0].playerBase = bases[random].gameObject;
+            players[i].playerBase = bases[random].gameObject;
+            bases[random].player = players[i];
             // Removing the chosen base keeps it from being handed out twice.
             bases.RemoveAt(random);
 

@@ -30,7 +30,7 @@ namespace UnityEngine
 
         public bool Contains(Vector3 point)
         {
-            return point.x > min.x && point.x < max.x && point.y > min.y && point.y < max.y && point.z > min.z && point.z < max.z;
+            return point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
         }
 
         internal Vector3 ClosestPoint(Vector3 point)
