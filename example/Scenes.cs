@@ -132,7 +132,7 @@ static class Scenes
         Transform parked = prefabs.transform;
 
         var items = new[] { Item(parked, "Teddy", 50, 3, 0, 0, 2), Item(parked, "Robot", 150, 1, 2, 1, 4) };
-        var toys = new[] { Toy(parked, "Thief", 1), Toy(parked, "Smuggler", 2), Toy(parked, "Highwayman", 3) };
+        var toys = new[] { Toy(parked, "Thief", Soldier.ToyType.Thief, 1), Toy(parked, "Smuggler", Soldier.ToyType.Smuggler, 2), Toy(parked, "Highwayman", Soldier.ToyType.Highwayman, 3) };
         var player = Player(parked, "Player", toys);
 
         var loading = MakeText("Loading", null, "Loading map...").gameObject;
@@ -253,7 +253,7 @@ static class Scenes
         return go;
     }
 
-    static GameObject Toy(Transform parent, string name, int strength)
+    static GameObject Toy(Transform parent, string name, Soldier.ToyType type, int strength)
     {
         var go = Make(name, parent, "Toy");
         Box(go, new Vector3(0, 0.5f, 0), new Vector3(1, 1, 1));
@@ -263,6 +263,7 @@ static class Scenes
         go.AddComponent<HealthComponent>().health = 50;
         go.AddComponent<Animator>();
         var soldier = go.AddComponent<Soldier>();
+        soldier.toyType = type;
         soldier.strength = strength;
         go.AddComponent<MinionController>();
         var marker = Make("Minimap Marker", go.transform);

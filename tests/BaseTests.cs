@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Harness;
+
+/// <summary>
+/// Jobs 7, 8 and 9: the spawner's choice, the base's vaults, the scrap menu and the toy factory.
+/// </summary>
+public class BaseTests
+{
+    static PlayerBase OwnBase() => Player(1).GetComponent<Player>().playerBase.GetComponent<PlayerBase>();
+
+    static Item Deliver(int value)
+    {
+        var teddy = Object.FindObjectOfType<ItemSpawner>().Items[0];
+        var item = Object.Instantiate(teddy, OwnBase().transform.position, Quaternion.identity).GetComponent<Item>();
+        item.value = value;
+        Frames(2);
+        return item;
+    }
+
+    static void OpenToyFactory()
+    {
+        Player(1).transform.position = OwnBase().transform.Find("ToyFactory").position;
+        Frames(2);
+        Press(KeyCode.F);
+    }
+
+    [Fact]
+    public void Spawner_PicksOnlyWeightedItems()
+    {
+        EngineHost.Reset();
+        var spawner = new GameObject("Spawner").AddComponent<ItemSpawner>();
+        spawner.randomWeights = new List<int> { 0, 100, 0 };
+
+        Assert.All(Enumerable.Range(0, 50), _ => Assert.Equal(1, spawner.GetItemToSpawn()));
+
+        spawner.randomWeights = new List<int> { 0, 0 };
+        Assert.Contains("Item randomizing failed", Console(() => Assert.Equal(0, spawner.GetItemToSpawn())));
+    }
+
+    [Fact]
+    public void Base_FillsTheFirstEmptyVaultAndScrapsTheLowestWhenFull()
+    {
+        Playing(1, 1, 2);
+        var values = new[] { 50, 20, 70, 30, 90, 60 };
+        var items = values.Select(Deliver).ToList();
+
+        Assert.Equal(values, OwnBase().vaults.Select(v => v.storedItem.GetComponent<Item>().value));
+
+        var extra = Deliver(40);
+        Frames(1);
+
+        var player = Player(1).GetComponent<Player>();
+        Assert.Equal(20, player.points);
+        Assert.Equal(3, player.common);
+        Assert.True(items[1] == null);
+        Assert.Same(extra.gameObject, OwnBase().vaults[1].storedItem);
+    }
+
+    [Fact]
+    public void Vault_AStoredItemGainsTenEveryTenSeconds()
+    {
+        var wire = Playing(1, 1, 2);
+        var item = Deliver(50);
+
+        Seconds(10.1f);
+
+        Assert.Equal(60, item.value);
+        Assert.Equal(2, wire.Last<JsonVaultData>("VD0").vaultCommand);
+    }
+
+    [Fact]
+    public void ScrapMenu_ScrapsTheSelectedSlotForResourcesAndTellsTheOthers()
+    {
+        var wire = Playing(1, 1, 2);
+        Deliver(50);
+        OpenToyFactory();
+        Press(KeyCode.E);
+        Frames(1);
+
+        Press(KeyCode.Space);
+
+        var player = Player(1).GetComponent<Player>();
+        Assert.Equal(50, player.points);
+        Assert.Equal(3, player.common);
+        Assert.False(OwnBase().vaults[0].itemInside);
+        Assert.Equal("3", Find<Text>("Resource 1").text);
+        var sent = wire.Last<JsonVaultData>("VD0");
+        Assert.Equal((1, 0, 0), (sent.vaultCommand, sent.baseID, sent.vaultID));
+    }
+
+    [Fact]
+    public void ToyFactory_BuysWithEnoughResourcesAtExactlyThePrices()
+    {
+        Playing(1, 1, 2);
+        var player = Player(1).GetComponent<Player>();
+        var prices = RoundManager.Instance;
+        player.common = 10;
+        player.uncommon = 5;
+        player.rare = 5;
+        OpenToyFactory();
+
+        Press(KeyCode.Space);
+
+        Assert.Equal((10 - prices.thiefCommonPrice, 5 - prices.thiefUncommonPrice, 5 - prices.thiefRarePrice), (player.common, player.uncommon, player.rare));
+        Assert.Equal(11, player.troops[0]);
+        Assert.Equal(1, player.unitsBuilt);
+
+        Press(KeyCode.F);
+        player.common = 0;
+        Press(KeyCode.F);
+        Press(KeyCode.Space);
+
+        Assert.Equal(0, player.common);
+        Assert.Equal(11, player.troops[0]);
+    }
+}

@@ -1,0 +1,58 @@
+using TMPro;
+using UnityEngine;
+using Xunit;
+using static Harness;
+
+/// <summary>
+/// Jobs 14 and 15: minimap icons, distance fading and the digit validator.
+/// </summary>
+public class HudTests
+{
+    [Fact]
+    public void Minimap_ToyMarkersAndPlayerIconsTakeTheirPlayersIndex()
+    {
+        var wire = Playing(2, 1, 2);
+        var remoteToy = new MinionBundle(1, 1);
+        remoteToy.AddMinion(0, 0, Player(1).transform.position);
+        wire.Receive(remoteToy.GetJson());
+        var own = Player(2);
+        var ownToy = ToyTests.SpawnToy(own, own.transform.position + new Vector3(5, 0, 0));
+        Frames(3);
+
+        Assert.Equal(14, GameObject.Find("SoldierEnemy: 0").transform.Find("Minimap Marker").gameObject.layer);
+        Assert.Equal(15, ownToy.transform.Find("Minimap Marker").gameObject.layer);
+        Assert.Equal(new Color(0, 0, 50, 255), own.transform.Find("Minimap Icon").GetComponent<SpriteRenderer>().color);
+    }
+
+    [Fact]
+    public void BaseMarker_FadesWithThePlayersDistance()
+    {
+        Playing(1, 1, 2);
+        var own = Player(1);
+        var marker = own.GetComponent<Player>().playerBase.transform.Find("Base Marker").GetComponent<SpriteRenderer>();
+
+        own.transform.position = marker.transform.position + new Vector3(0, -10, 0);
+        Frames(1);
+        Assert.Equal(1, marker.color.a);
+        own.transform.position = marker.transform.position + new Vector3(35, 0, 0);
+        Frames(1);
+        Assert.Equal(0.5f, marker.color.a, 3);
+        own.transform.position = marker.transform.position + new Vector3(70, 0, 0);
+        Frames(1);
+        Assert.Equal(0, marker.color.a);
+    }
+
+    [Fact]
+    public void DigitValidator_PassesDigitsAndRefusesTheRest()
+    {
+        var validator = new TMP_DigitValidator();
+        string text = "12";
+        int pos = 2;
+
+        Assert.Equal('7', validator.Validate(ref text, ref pos, '7'));
+        Assert.Equal(3, pos);
+        Assert.Equal((char)0, validator.Validate(ref text, ref pos, '-'));
+        Assert.Equal((char)0, validator.Validate(ref text, ref pos, 'a'));
+        Assert.Equal(3, pos);
+    }
+}
