@@ -38,7 +38,7 @@ static class Program
             {
                 string[] words = line.Trim().Split(' ', 2);
                 if (words[0] == "quit")
-                    return;
+                    Environment.Exit(0);
                 if (words[0] == "show")
                 {
                     foreach (var shown in UnityEngine.Object.FindObjectsOfType<Player>())

@@ -397,7 +397,7 @@ namespace UnityEngine
             {
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
+                    if (field.IsDefined(typeof(NonSerializedAttribute)) || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
                         continue;
                     if (engine || ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && IsSerializable(field.FieldType)))
                         yield return field;
@@ -618,7 +618,7 @@ namespace UnityEngine
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 return objectType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(f => !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                    .Where(f => !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
                     .Cast<MemberInfo>().ToList();
             }
 
