@@ -24,7 +24,7 @@ public class Soldier : MonoBehaviour
     public int strength = 1;
     public GameObject carriedItem;
     public bool callSoundPlayed;
-    public float returnDistance = 4f;
+    private float returnDistance = 4f;
 
     private NavMeshAgent agent;
     private bool carrierAdded;

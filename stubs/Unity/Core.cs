@@ -172,7 +172,6 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) => EngineHost.objects.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.objects.Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
     }
@@ -350,8 +349,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
