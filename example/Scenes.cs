@@ -185,6 +185,16 @@ static class Scenes
         Box(puncher, new Vector3(0, 1, 0), new Vector3(3, 2, 3), true);
         puncher.AddComponent<AI_NavMeshPuncher>();
 
+        var topIcon = Make("Spinning Top Icon");
+        topIcon.AddComponent<SpriteRenderer>();
+        Set(topIcon.AddComponent<MinimapIconPosHandler>(), "target", top.transform);
+        var globalMinimap = Make("Global Minimap Camera");
+        globalMinimap.AddComponent<Camera>();
+        var globalHandler = globalMinimap.AddComponent<GlobalMinimapCamHandler>();
+        Set(globalHandler, "cameraSize", 400);
+        Set(globalHandler, "minimapResolution", new GlobalMinimapResolution { x = 512, y = 512 });
+        Set(globalHandler, "globalMinimapRI", Make("Global Minimap").AddComponent<RawImage>());
+
         if (!local)
         {
             Camera(null, "Main Camera", "MainCamera");
@@ -283,6 +293,12 @@ static class Scenes
         var spawner = Make("Spawner", go.transform).At(10, 0, 10).AddComponent<ItemSpawner>();
         spawner.Items = items.ToList();
         spawner.randomWeights = new List<int> { 100, 10 * toughness };
+        if (toughness == 0)
+        {
+            var water = Make("Water", go.transform);
+            water.AddComponent<MeshRenderer>();
+            water.AddComponent<TextureOffset>();
+        }
         if (toughness >= 8)
         {
             var wall = Make("Wall", go.transform, "Wall").At(-20, 0, 0);

@@ -421,7 +421,8 @@ public class WorldManager : MonoBehaviour
 
     public void SendVaultData(int baseID, int vaultID, int command)
     {
-        VaultData vaultData = new VaultData(gameID, clientID, baseID, vaultID, command);
+        // A neutral vault (baseID -1) goes out with playerID -1, which is what HandleVaultData reads.
+        VaultData vaultData = new VaultData(gameID, baseID == -1 ? -1 : clientID, baseID, vaultID, command);
         string json = vaultData.GetJson();
         webConnection.SendData(json);
 

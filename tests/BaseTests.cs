@@ -42,6 +42,30 @@ public class BaseTests
     }
 
     [Fact]
+    public void Items_TheHostsItemsAreSentAndAnotherClientPlacesAndMovesThem()
+    {
+        var host = Netgame(1, true, 1, 2);
+        var sent = host.Last<JsonMinionBundle>("MD0");
+        Assert.Equal(-1, sent.playerID);
+        Assert.Equal(Object.FindObjectsOfType<ItemSpawner>().Length, sent.minionID.Length);
+        Assert.Equal(sent.minionID.Length, Object.FindObjectsOfType<Item>().Count(i => i.itemData != null));
+
+        var guest = Playing(2, 1, 2);
+        var bundle = new MinionBundle(1, -1);
+        bundle.AddMinion(0, 1, new Vector3(300, 0, 300));
+        guest.Receive(bundle.GetJson());
+        Frames(2);
+        var item = Object.FindObjectsOfType<Item>().Single(i => i.itemData != null);
+        Assert.Equal(150, item.value);
+        Assert.Equal(new Vector3(300, 0, 300), item.transform.position);
+
+        bundle.ReplaceMinion(0, 0, 1, new Vector3(310, 0, 300));
+        guest.Receive(bundle.GetJson());
+        Frames(2);
+        Assert.Equal(new Vector3(310, 0, 300), item.transform.position);
+    }
+
+    [Fact]
     public void Base_FillsTheFirstEmptyVaultAndScrapsTheLowestWhenFull()
     {
         Playing(1, 1, 2);

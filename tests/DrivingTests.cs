@@ -23,11 +23,18 @@ public class DrivingTests
 
         Assert.True(own.isGrounded);
         Assert.Equal(own.maxSpeed, own.playerAnim.GetFloat("ActualSpeed"));
+        Assert.False(own.isDrifting);
         Assert.True(wire.Sent("PM0").Count > sentStanding);
         Vector3 sent = new PlayerMovement(wire.Last<JsonPlayerMovement>("PM0")).GetPlayerMovements()[1][0].Position;
         Assert.InRange(Vector3.Distance(sent, own.transform.position), 0, 4);
         float cameraDistance = Vector3.Distance(Camera.main.transform.position, own.transform.position);
         Assert.InRange(cameraDistance, 15, 21);
+
+        // Braking at speed while steering drifts.
+        Input.SetKey(KeyCode.S, true);
+        Input.SetKey(KeyCode.D, true);
+        Frames(2);
+        Assert.True(own.isDrifting);
     }
 
     [Fact]

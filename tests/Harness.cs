@@ -17,9 +17,10 @@ using Xunit;
 static class Harness
 {
     /// <summary>
-    /// A map of two bases with plain tiles around them, as a host would send it.
+    /// A map of two bases with tiles around them and the toughest tile, with its neutral vault, in
+    /// the middle, as a host would send it.
     /// </summary>
-    public const string Map = "E34,5,P0,5,5,5,P1,5,";
+    public const string Map = "E34,5,P0,5,10,5,P1,5,";
 
     static Harness()
     {

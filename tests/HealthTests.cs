@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -85,5 +86,16 @@ public class HealthTests
 
         var sent = wire.Last<JsonVaultData>("VD0");
         Assert.Equal((3, 0, 1), (sent.vaultCommand, sent.baseID, sent.vaultID));
+
+        // A neutral vault's break goes out with playerID -1 and opens it on the other client.
+        Object.FindObjectOfType<NeutralVault>().GetComponent<HealthComponent>().TakeDamage(150);
+        string neutralBreak = wire.Sent("VD0").Last();
+        Assert.Equal((-1, 1), (wire.Last<JsonVaultData>("VD0").playerID, wire.Last<JsonVaultData>("VD0").vaultID));
+
+        var other = Playing(2, 1, 2);
+        other.Receive(neutralBreak);
+        Seconds(1.2f);
+        Assert.False(Object.FindObjectOfType<NeutralVault>().itemInside);
+        Assert.Empty(other.Sent("VD0"));
     }
 }

@@ -28,7 +28,8 @@ public class LocalTests
         Input.SetKey(KeyCode.W, false);
         Assert.NotEqual(start, players[0].transform.position);
 
+        int items = Object.FindObjectsOfType<Item>().Length;
         Object.FindObjectOfType<MapGenerator>().SpawnItem();
-        Assert.NotEmpty(Object.FindObjectsOfType<Item>());
+        Assert.Equal(items + 1, Object.FindObjectsOfType<Item>().Length);
     }
 }
