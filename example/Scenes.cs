@@ -181,7 +181,6 @@ static class Scenes
 
         var puncher = Make("Puncher", null, "NeutralEnemy").At(476, 0, 355);
         puncher.AddComponent<NavMeshAgent>().speed = 5;
-        puncher.AddComponent<HealthComponent>().health = 100;
         Box(puncher, new Vector3(0, 1, 0), new Vector3(3, 2, 3), true);
         puncher.AddComponent<AI_NavMeshPuncher>();
 

@@ -49,4 +49,17 @@ public class EnemyTests
         Assert.Equal(1, request.index);
         Assert.InRange(Vector3.Distance(point, request.position), 0, 0.1f);
     }
+
+    [Fact]
+    public void Puncher_HurtsAPlayerItRunsInto()
+    {
+        Local();
+        var puncher = Object.FindObjectOfType<AI_NavMeshPuncher>();
+        var player = Object.FindObjectOfType<Player>();
+
+        player.transform.position = puncher.transform.position;
+        Frames(2);
+
+        Assert.Equal(90, player.GetComponent<HealthComponent>().health);
+    }
 }
