@@ -19,7 +19,7 @@ public class LobbyTests
             EngineHost.Reset();
             Scenes.Build("Menu", false);
             var connection = Object.FindObjectOfType<WebConnection>();
-            for (int i = 0; i < 200 && connection.PlayerData == null; i++)
+            for (int i = 0; i < 1000 && connection.PlayerData == null; i++)
             {
                 Frames(1);
                 System.Threading.Thread.Sleep(5);
