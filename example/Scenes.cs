@@ -172,6 +172,7 @@ static class Scenes
         top.AddComponent<NavMeshAgent>();
         top.AddComponent<Animator>();
         top.AddComponent<HealthComponent>().health = 200;
+        Box(top, new Vector3(0, 1, 0), new Vector3(3, 2, 3));
         Box(top, new Vector3(0, 1, 0), new Vector3(30, 4, 30), true);
         var spinningTop = top.AddComponent<SpinningTop>();
         spinningTop.homeCell = home;
@@ -341,6 +342,7 @@ static class Scenes
             Make("Value", vaultObject.transform).AddComponent<TextMesh>();
             var vault = vaultObject.AddComponent<Vault>();
             vault.playerBase = playerBase;
+            Box(vaultObject, new Vector3(0, 1, 0), new Vector3(3, 2, 3));
             vault.trigger = Box(vaultObject, new Vector3(0, 1, 0), new Vector3(4, 2, 4), true);
             playerBase.vaults[i] = vault;
         }

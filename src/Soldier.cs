@@ -4,7 +4,8 @@ using UnityEngine.AI;
 /// <summary>
 /// A toy minion. It walks with its NavMeshAgent where it was sent, lifts and carries items with
 /// other toys, and while its animator's isFollowing is set it leaves its item and returns to its
-/// player. AnimNumber: 0 idle, 1 walking, 2 lifting, 3 carrying, 4 defending.
+/// player. Once a second it hits what it touches. AnimNumber: 0 idle, 1 walking, 2 lifting,
+/// 3 carrying, 4 defending.
 /// </summary>
 public class Soldier : MonoBehaviour
 {
@@ -25,9 +26,11 @@ public class Soldier : MonoBehaviour
     public GameObject carriedItem;
     public bool callSoundPlayed;
     private float returnDistance = 4f;
+    private float reach = 1f;
 
     private NavMeshAgent agent;
     private bool carrierAdded;
+    private float nextHitTime;
 
     void Awake()
     {
@@ -66,6 +69,64 @@ public class Soldier : MonoBehaviour
         if (animNumber == 1 && carriedItem == null && usesNavMesh && agent.enabled && agent.remainingDistance <= agent.stoppingDistance)
         {
             animator.SetInteger("AnimNumber", 0);
+        }
+
+        if (carriedItem == null && Time.time >= nextHitTime)
+        {
+            nextHitTime = Time.time + 1f;
+            HitWhatItTouches();
+        }
+    }
+
+    /// <summary>
+    /// Hits each body within its reach that it may hit with its strength. A kill of another
+    /// player's toy and a break of another player's vault count for its player.
+    /// </summary>
+    void HitWhatItTouches()
+    {
+        foreach (Collider other in Physics.OverlapSphere(transform.position, reach))
+        {
+            HealthComponent target = other.GetComponent<HealthComponent>();
+            if (other.isTrigger || target == null || target.dead || !CanHit(other.gameObject))
+            {
+                continue;
+            }
+            target.TakeDamage(strength);
+
+            Vault vault = other.GetComponent<Vault>();
+            if (other.tag == "Toy" && target.dead)
+            {
+                player.GetComponent<Player>().enemyUnitsDefeated++;
+            }
+            else if (vault != null && !vault.itemInside)
+            {
+                player.GetComponent<Player>().treasuresStolen++;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A locked vault of another player's base or a neutral vault, a wall, a neutral enemy, and
+    /// while defending a toy of another player.
+    /// </summary>
+    bool CanHit(GameObject other)
+    {
+        switch (other.tag)
+        {
+            case "Vault":
+                Vault vault = other.GetComponent<Vault>();
+                if (vault != null)
+                {
+                    return vault.itemInside && vault.playerBase.player != player.GetComponent<Player>();
+                }
+                return other.GetComponent<NeutralVault>().itemInside;
+            case "Wall":
+            case "NeutralEnemy":
+                return true;
+            case "Toy":
+                return animator.GetInteger("AnimNumber") == 4 && other.GetComponent<Soldier>().player != player;
+            default:
+                return false;
         }
     }
 

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Harness;
+using static ToyTests;
 
 /// <summary>
 /// Job 10: health and death of players, walls and vaults, shared with HD0 and VD0.
@@ -48,20 +49,73 @@ public class HealthTests
     }
 
     [Fact]
-    public void Wall_ShowsWhatIsLeftAndBreaksAtZero()
+    public void Wall_ShrinksUnderAToysHitsAndBreaks()
     {
-        Local();
-        var wall = new GameObject("Wall") { tag = "Wall" };
-        wall.AddComponent<HealthComponent>().health = 100;
-        wall.AddComponent<Wall>();
-        Frames(1);
+        Playing(1, 1, 2);
+        var own = Player(1);
+        var wall = Object.FindObjectOfType<Wall>();
+        wall.GetComponent<HealthComponent>().health = 2;
+        own.transform.position = wall.transform.position + new Vector3(0, 0, -10);
+        SpawnToy(own, wall.transform.position + new Vector3(0, 0, -1));
+        Seconds(2.5f);
 
-        wall.GetComponent<HealthComponent>().TakeDamage(60);
-        Assert.Equal(0.4f, wall.transform.localScale.y, 3);
-
-        wall.GetComponent<HealthComponent>().TakeDamage(40);
-        Frames(1);
+        Assert.Equal(0.01f, wall.transform.localScale.y, 3);
+        Seconds(1);
         Assert.True(wall == null);
+    }
+
+    [Fact]
+    public void Toys_BreakAnotherPlayersVaultAndLeaveTheirOwnWhole()
+    {
+        var wire = Playing(1, 1, 2);
+        var own = Player(1);
+        var teddy = Object.FindObjectOfType<ItemSpawner>().Items[0];
+        Vault Stored(MovePosController owner, GameObject item)
+        {
+            var vault = owner.GetComponent<Player>().playerBase.GetComponent<PlayerBase>().vaults[0];
+            vault.StoreItem(item);
+            vault.GetComponent<HealthComponent>().health = 2;
+            return vault;
+        }
+        var item = Object.Instantiate(teddy);
+        var theirs = Stored(Player(2), item);
+        var mine = Stored(own, Object.Instantiate(teddy));
+        SpawnToy(own, mine.transform.position);
+        own.transform.position = theirs.transform.position + new Vector3(0, 0, -10);
+        SpawnToy(own, theirs.transform.position);
+        Seconds(5);
+
+        Assert.False(theirs.itemInside);
+        Assert.Equal(theirs.transform.position + theirs.transform.forward * 5, item.transform.position);
+        var sent = wire.Last<JsonVaultData>("VD0");
+        Assert.Equal((3, 1, 0), (sent.vaultCommand, sent.baseID, sent.vaultID));
+        Assert.Equal(1, own.GetComponent<Player>().treasuresStolen);
+        Assert.True(mine.itemInside);
+        Assert.Equal(2, mine.GetComponent<HealthComponent>().health);
+    }
+
+    [Fact]
+    public void Item_ItsCarriersDefendItAndKillAnotherPlayersToy()
+    {
+        var wire = Playing(1, 1, 2);
+        var own = Player(1);
+        Vector3 at = own.transform.position + new Vector3(10, 0, 0);
+        var item = Object.Instantiate(Object.FindObjectOfType<ItemSpawner>().Items[1], at, Quaternion.identity).GetComponent<Item>();
+        Player(2).transform.position = own.transform.position;
+        var lifter = new MinionBundle(1, 2);
+        lifter.AddMinion(0, 0, at);
+        wire.Receive(lifter.GetJson());
+        Seconds(2.5f);
+        var defender = Assert.Single(item.toys);
+
+        var toy = SpawnToy(own, defender.transform.position);
+        toy.GetComponent<HealthComponent>().health = 2;
+        Seconds(4);
+
+        Assert.Equal(4, defender.GetComponent<Animator>().GetInteger("AnimNumber"));
+        Assert.False(toy.activeSelf);
+        Assert.Equal(1, Player(2).GetComponent<Player>().enemyUnitsDefeated);
+        Assert.Equal(new[] { -1 }, wire.Last<JsonMinionBundle>("MD0").minionType);
     }
 
     [Fact]
