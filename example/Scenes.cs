@@ -188,7 +188,8 @@ static class Scenes
         var topIcon = Make("Spinning Top Icon");
         topIcon.AddComponent<SpriteRenderer>();
         Set(topIcon.AddComponent<MinimapIconPosHandler>(), "target", top.transform);
-        var globalMinimap = Make("Global Minimap Camera");
+        var globalMinimap = Make("Global Minimap Camera").At(476, 100, 375);
+        globalMinimap.transform.rotation = Quaternion.Euler(90, 0, 0);
         globalMinimap.AddComponent<Camera>();
         var globalHandler = globalMinimap.AddComponent<GlobalMinimapCamHandler>();
         Set(globalHandler, "cameraSize", 400);
@@ -424,6 +425,7 @@ static class Scenes
         minimapCamera.AddComponent<Camera>();
         var minimap = minimapCamera.AddComponent<MinimapCamHandler>();
         Set(minimap, "minimapResolution", new MinimapResolution { x = 256, y = 256 });
+        Set(minimap, "playerTransform", go.transform);
         Set(minimap, "camSize", 60f);
         Set(minimap, "CameraOffset", new Vector3(0, 80, 0));
         Set(minimap, "minimapRI", minimapImage);

@@ -18,6 +18,7 @@ public class BaseSpawner : MonoBehaviour
             int random = Random.Range(0, bases.Count);
             players[i].playerBase = bases[random].gameObject;
             bases[random].player = players[i];
+            rm.AddPlayer(players[i].gameObject);
             // Removing the chosen base keeps it from being handed out twice.
             bases.RemoveAt(random);
 

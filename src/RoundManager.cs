@@ -97,6 +97,15 @@ public class RoundManager : MonoBehaviour
         roundOver = true;
         SoundHandler.Instance.StopMatch();
 
+        // The items in each player's base vaults are what it owns at the end.
+        foreach (GameObject playerObject in players)
+        {
+            Player player = playerObject.GetComponent<Player>();
+            Vault[] vaults = player.playerBase.GetComponent<PlayerBase>().vaults;
+            player.treasuresOwned = vaults.Count(v => v.itemInside);
+            player.rareTreasuresOwned = vaults.Count(v => v.itemInside && v.storedItem.GetComponent<Item>().rare > 0);
+        }
+
         if (WorldManager.Instance.IsNetworking())
         {
             foreach (GameObject playerObject in players)

@@ -41,4 +41,24 @@ public class RoundTests
         Assert.Equal(30, Player(1).GetComponent<Player>().points);
         Assert.Equal(3, Player(2).GetComponent<Player>().treasuresOwned);
     }
+
+    [Fact]
+    public void LocalRound_APlayersDeathShowsBothPlayersAndTheItemsInTheirVaults()
+    {
+        Local();
+        var players = Object.FindObjectsOfType<Player>();
+        var items = Object.FindObjectOfType<ItemSpawner>().Items;
+        var vaults = players[0].playerBase.GetComponent<PlayerBase>().vaults;
+        vaults[0].StoreItem(Object.Instantiate(items[0]));
+        vaults[1].StoreItem(Object.Instantiate(items[1]));
+        players[0].points = 10;
+
+        players[1].GetComponent<HealthComponent>().TakeDamage(100);
+        Frames(1);
+
+        Assert.Equal(players[0].playerName, Find<Text>("gold name").text);
+        Assert.Equal("Items: 2", Find<Text>("gold items").text);
+        Assert.Equal(1, players[0].rareTreasuresOwned);
+        Assert.Equal(players[1].playerName, Find<Text>("silver name").text);
+    }
 }
