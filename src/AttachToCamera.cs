@@ -11,7 +11,10 @@ public class AttachToCamera : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        GetReferences();
+        // The references are found through the player while it is still the parent; later
+        // enables keep them.
+        if (transform.parent)
+            GetReferences();
         transform.parent = null;
         canvas.renderMode = RenderMode.ScreenSpaceCamera;
         canvas.planeDistance = 0.301f;

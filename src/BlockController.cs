@@ -73,7 +73,7 @@ public class BlockController : MonoBehaviour
                 }
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, destination.Quaternion, rotation);
 
-                if (deltaAngle < 1f && movement < 0.01f)
+                if (Mathf.Abs(deltaAngle) < 1f && Vector3.Distance(transform.position, destination.Position) < 0.01f)
                 {
                     reached = true;
                 }

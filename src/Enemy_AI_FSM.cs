@@ -16,7 +16,7 @@ public enum AIState
 /// </summary>
 public class Enemy_AI_FSM : StateMachineBehaviour
 {
-    public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
 
     }

@@ -217,8 +217,9 @@ public class Item : MonoBehaviour
                 // A toy in animation 4 is defending and cannot join.
                 if (other.transform.GetComponent<Soldier>().animator.GetInteger("AnimNumber") != 4)
                 {
-                    // Only toys of the player who already holds the item may join.
-                    if (toys.Count == 0 || toys[0].GetComponent<Soldier>().player == other.gameObject.GetComponent<Soldier>().player)
+                    // Only toys of the player whose toys already hold the item, or walk to it, may
+                    // join.
+                    if (toys.Concat(positionToys).All(toy => toy.GetComponent<Soldier>().player == other.gameObject.GetComponent<Soldier>().player))
                     {
                         if (other.gameObject.GetComponent<Soldier>().carriedItem == null && isCarried == false)
                         {
@@ -242,9 +243,9 @@ public class Item : MonoBehaviour
                                 int positionIndex = 0;
                                 // The first four toys fill positions 0 to 3 in order; later ones
                                 // share a random one.
-                                if (toys.Count + positionToys.Count < 4)
+                                if (toys.Count + positionToys.Count <= 4)
                                 {
-                                    positionIndex = toys.Count + positionToys.Count;
+                                    positionIndex = toys.Count + positionToys.Count - 1;
                                 }
                                 else
                                 {

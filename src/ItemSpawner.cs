@@ -44,7 +44,7 @@ public class ItemSpawner : MonoBehaviour
             if (startItem)
             {
                 CreateItem();
-                generatingNewItem = true;
+                generatingNewItem = false;
             }
             else
             {

@@ -121,12 +121,12 @@ public class MovePosController : MonoBehaviour
     {
         // This is the divisor for driftRatio in Turn. It is recomputed here so inspector edits
         // take effect, and again in Awake before boosting can scale maxSpeed. For example,
-        // maxSpeed 20 and a limit of 0.5 give 19.5.
-        driftMaxDiff = maxSpeed - relativeDriftSpeedLimit;
+        // maxSpeed 20 and a limit of 0.5 give 10.
+        driftMaxDiff = maxSpeed - maxSpeed * relativeDriftSpeedLimit;
     }
     void Awake()
     {
-        driftMaxDiff = maxSpeed - relativeDriftSpeedLimit;
+        driftMaxDiff = maxSpeed - maxSpeed * relativeDriftSpeedLimit;
         // These are the unboosted values. Boost and StopBoosting restore maxSpeed and turnspeed
         // from them, so they must be captured before any boost can run.
         originalMaxSpeed = maxSpeed;
@@ -266,7 +266,7 @@ public class MovePosController : MonoBehaviour
                         newTurnSpeed *= (1 + ((angle - NonPlayerTurnSpeed / 10) / 10));
                     }
                     transform.rotation = Quaternion.RotateTowards(transform.rotation, destination.Quaternion, newTurnSpeed);
-                    if (angle < 1 && newspeed < 0.01f)
+                    if (Mathf.Abs(angle) < 1 && Vector3.Distance(transform.position, destination.Position) < 0.01f)
                     {
                         reached = true;
                     }
@@ -463,8 +463,8 @@ public class MovePosController : MonoBehaviour
                 isDrifting = true;
 
                 // The drift ratio grows with the speed above the threshold. For example, with
-                // maxSpeed 20, a limit of 0.5, a speed of 20 and driftMaxDiff 19.5, the ratio is
-                // 10 / 19.5 ≈ 0.51 of maxDriftAngle.
+                // maxSpeed 20, a limit of 0.5, a speed of 20 and driftMaxDiff 10, the ratio is
+                // 10 / 10 = 1, the whole maxDriftAngle.
                 float driftRatio = drift / driftMaxDiff;
                 float driftSpeed = maxDriftAngle * driftRatio * turnInput;
                 float tempDriftSpeed;
@@ -795,7 +795,7 @@ public class MovePosController : MonoBehaviour
             {
                 if (state.Buttons.LeftShoulder == ButtonState.Pressed)
                 {
-                    if (WorldManager.Instance.GetClientID() == playerId && aim.orthographicSize < 10)
+                    if (WorldManager.Instance.GetClientID() == playerId)
                     {
                         if (aim.orthographicSize < 10)
                         {

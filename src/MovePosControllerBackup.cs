@@ -122,10 +122,11 @@ public class MovePosControllerBackup : MonoBehaviour {
     Soldier.ToyType calledToyType;
 
     void OnValidate() {
-        driftMaxDiff = maxSpeed - relativeDriftSpeedLimit;
+        driftMaxDiff = maxSpeed - maxSpeed * relativeDriftSpeedLimit;
     }
 
     void Start() {
+        driftMaxDiff = maxSpeed - maxSpeed * relativeDriftSpeedLimit;
         carStartRot = carGameObject.transform.localRotation;
         scrPlayer = GetComponent<Player>();
         Cursor.visible = false;
@@ -204,9 +205,9 @@ public class MovePosControllerBackup : MonoBehaviour {
 
                     transform.rotation = Quaternion.RotateTowards(transform.rotation, destination.Quaternion, rotSpeed);
                     
-                    // speed is the per-frame step, not the remaining distance, so this flag
-                    // depends on frame time and NonPlayerMoveSpeed as well as on position.
-                    if (angleDistance < 1 && speed < 0.01f) {
+                    // Reached once both the remaining distance and the angle gap, either way, are
+                    // near zero.
+                    if (Mathf.Abs(angleDistance) < 1 && Vector3.Distance(transform.position, destination.Position) < 0.01f) {
                         reached = true;
                     }
                 }
@@ -327,8 +328,8 @@ public class MovePosControllerBackup : MonoBehaviour {
             float speedDif = Mathf.Abs(actualSpeed) - maxSpeed * relativeDriftSpeedLimit;
             if (speedDif > 0) {
                 isDrifting = true;
-                // driftMaxDiff is set in OnValidate as maxSpeed minus the 0..1 limit, so the ratio
-                // is 0 when it is 0; if driftMaxDiff is 0 the result is infinite or NaN.
+                // driftMaxDiff is the speed range above the limit, set in Start, so the ratio runs
+                // from 0 at the limit to 1 at maxSpeed.
                 float minMaxDifPerc = speedDif / driftMaxDiff;
                 // turnInput signs the angle, so steering picks which way the body swings, and a
                 // neutral stick gives no drift angle.
@@ -686,11 +687,12 @@ public class MovePosControllerBackup : MonoBehaviour {
         
         if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Aim")))
         {
-            // hitColliders is only refreshed when the ray hits, so a miss reuses the last result,
-            // and it is still null before the first hit.
+            // hitColliders is only refreshed when the ray hits, so a miss reuses the last result.
             hitColliders = Physics.OverlapSphere(hit.point, 6);
         }
-        
+        // Before the first hit there is no result to use.
+        if (hitColliders == null)
+            return;
         foreach (Collider hitCollider in hitColliders)
         {
             //If at top of hierrarchy is toy

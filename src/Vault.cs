@@ -109,6 +109,7 @@ public class Vault : MonoBehaviour {
         yield return new WaitForSeconds(doorAnimationDuration);
         if (storedItem == null) {
             Debug.LogError("storedItem is null!");
+            yield break;
         }
         storedItem.transform.parent = null; // In case the playerBase was parented 
         storedItem.GetComponent<Item>().itemIsSet = false;

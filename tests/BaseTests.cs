@@ -42,6 +42,26 @@ public class BaseTests
     }
 
     [Fact]
+    public void Spawner_AnIndependentSpawnerReplacesAStartItemThatIsGone()
+    {
+        Local();
+        var items = Object.FindObjectOfType<ItemSpawner>().Items;
+        var spawner = new GameObject("Independent Spawner").AddComponent<ItemSpawner>();
+        spawner.transform.position = new Vector3(0, 0, -100);
+        spawner.independent = true;
+        spawner.startItem = true;
+        spawner.spawnTime = 1;
+        spawner.Items = items;
+        Item Spawned() => Object.FindObjectsOfType<Item>().SingleOrDefault(i => i.transform.position == spawner.transform.position);
+        Frames(1);
+
+        Object.Destroy(Spawned().gameObject);
+        Seconds(1.5f);
+
+        Assert.NotNull(Spawned());
+    }
+
+    [Fact]
     public void Items_TheHostsItemsAreSentAndAnotherClientPlacesAndMovesThem()
     {
         var host = Netgame(1, true, 1, 2);

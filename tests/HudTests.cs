@@ -25,6 +25,23 @@ public class HudTests
     }
 
     [Fact]
+    public void MinimapCanvas_CanBeHiddenAndShownAgain()
+    {
+        Playing(1, 1, 2);
+        var canvas = Object.FindObjectOfType<AttachToCamera>().gameObject;
+
+        string log = Console(() =>
+        {
+            canvas.SetActive(false);
+            canvas.SetActive(true);
+            Frames(1);
+        });
+
+        Assert.DoesNotContain("Exception", log);
+        Assert.Null(canvas.transform.parent);
+    }
+
+    [Fact]
     public void BaseMarker_FadesWithThePlayersDistance()
     {
         Playing(1, 1, 2);

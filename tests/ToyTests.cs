@@ -120,6 +120,24 @@ public class ToyTests
     }
 
     [Fact]
+    public void Item_ToysOfAnotherPlayerCannotJoinWhileTheFirstToysWalkIn()
+    {
+        var wire = Playing(1, 1, 2);
+        var own = Player(1);
+        Vector3 at = own.transform.position + new Vector3(10, 0, 0);
+        var item = Object.Instantiate(Object.FindObjectOfType<ItemSpawner>().Items[1], at, Quaternion.identity).GetComponent<Item>();
+        Player(2).transform.position = own.transform.position;
+        Player(2).transform.rotation = own.transform.rotation;
+        var theirs = new MinionBundle(1, 2);
+        theirs.AddMinion(0, 0, at);
+        wire.Receive(theirs.GetJson());
+        SpawnToy(own, at);
+        Seconds(2.5f);
+
+        Assert.Single(item.toys);
+    }
+
+    [Fact]
     public void Toys_CalledToysLeaveTheirItemAndReturnToTheirPlayer()
     {
         Playing(1, 1, 2);

@@ -132,5 +132,8 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo { }
 
-    public abstract class StateMachineBehaviour : Object { }
+    public abstract class StateMachineBehaviour : Object
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
 }
