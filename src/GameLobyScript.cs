@@ -75,8 +75,12 @@ public class GameLobyScript : MonoBehaviour
 
     public void ExitGameBtn()
     {
-        LobbyAction lobbyAction = new LobbyAction(LobyActionType.QUIT_GAME, gameData.GameID);
-        connection.SendData(lobbyAction.GetJson());
+        // Before any game data there is no game to quit.
+        if (gameData != null)
+        {
+            LobbyAction lobbyAction = new LobbyAction(LobyActionType.QUIT_GAME, gameData.GameID);
+            connection.SendData(lobbyAction.GetJson());
+        }
 
         playerIsHost = false;
 
@@ -90,6 +94,7 @@ public class GameLobyScript : MonoBehaviour
         // There is no upper clamp here; the button is disabled once the count reaches 4.
         this.maxPlayers++;
         addPlayerButton.interactable = maxPlayers != 4;
+        removePlayerButton.interactable = maxPlayers != 2;
 
         UpdateGameConfig();
     }
@@ -98,6 +103,7 @@ public class GameLobyScript : MonoBehaviour
     {
         this.maxPlayers--;
         removePlayerButton.interactable = maxPlayers != 2;
+        addPlayerButton.interactable = maxPlayers != 4;
 
         UpdateGameConfig();
     }

@@ -21,7 +21,7 @@ public class GlobalMinimapCamHandler : MonoBehaviour
 
     void OnValidate()
     {
-        cam.orthographicSize = cameraSize;
+        GetComponent<Camera>().orthographicSize = cameraSize;
     }
 
     void Awake()
@@ -37,5 +37,11 @@ public class GlobalMinimapCamHandler : MonoBehaviour
         cam.enabled = true;
         
         globalMinimapRI.texture = globalMinimapTexture;
+    }
+
+    void OnDestroy()
+    {
+        // The render texture made in Awake would otherwise outlive this camera.
+        Destroy(globalMinimapTexture);
     }
 }

@@ -63,13 +63,13 @@ public class LobbyAction
     }
 
     /// <summary>
-    /// gameID is always present after parsing, so "join-game" is always read as JOIN_GAME, never
-    /// FIND_GAME.
+    /// A gameID of -1 is read as no game id, so "join-game" without one is FIND_GAME.
     /// </summary>
     public LobbyAction(JsonLobbyAction lobbyAction)
     {
-        this.action = LobbyActionUtil.ToLobyActionType(lobbyAction.action, lobbyAction.gameID);
-        this.gameId = lobbyAction.gameID;
+        int? gameId = lobbyAction.gameID == -1 ? (int?)null : lobbyAction.gameID;
+        this.action = LobbyActionUtil.ToLobyActionType(lobbyAction.action, gameId);
+        this.gameId = gameId;
     }
 
     /// <summary>

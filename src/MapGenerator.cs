@@ -39,6 +39,8 @@ public class MapGenerator : MonoBehaviour
     int x, z;
     int save;
     int h;
+    // One generator for every cell: generators made in the same moment share a clock seed.
+    System.Random random = new System.Random();
 
     WebConnection connection;
 
@@ -178,6 +180,7 @@ public class MapGenerator : MonoBehaviour
                         HexCell selectedHex = temp[Random.Range(0, temp.Length)];
 
                         hexGrid.CreateCell(x, z, i++, selectedHex);
+                        mean += selectedHex.toughness;
                         // Plain tokens are indices into Cells, so Cells must be in the same order
                         // on every client.
                         mapData += $"{System.Array.IndexOf(Cells, selectedHex)},";
@@ -191,6 +194,7 @@ public class MapGenerator : MonoBehaviour
                         HexCell selectedHex = temp[Random.Range(0, temp.Length)];
 
                         hexGrid.CreateCell(x, z, i++, selectedHex);
+                        mean += selectedHex.toughness;
                         mapData += $"{System.Array.IndexOf(Cells, selectedHex)},";
 
 
@@ -203,6 +207,7 @@ public class MapGenerator : MonoBehaviour
                         HexCell selectedHex = temp[Random.Range(0, temp.Length)];
 
                         hexGrid.CreateCell(x, z, i++, selectedHex);
+                        mean += selectedHex.toughness;
                         mapData += $"{System.Array.IndexOf(Cells, selectedHex)},";
                     }
 
@@ -438,7 +443,6 @@ public class MapGenerator : MonoBehaviour
     int gaussianInt(int toughness)
     {
         int pscore = 0;
-        System.Random random = new System.Random();
         // Subtracting from 1 keeps u1 in (0, 1], so Log never sees zero.
         double u1 = 1.0 - random.NextDouble();
         double u2 = 1.0 - random.NextDouble();

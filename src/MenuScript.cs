@@ -32,8 +32,12 @@ public class MenuScript : MonoBehaviour
 
     public void StartGameBtn()
     {
-        LobbyAction lobbyAction = new LobbyAction(LobyActionType.START_GAME, gameData.GameID);
-        connection.SendData(lobbyAction.GetJson());
+        // Before any game data there is no game to start.
+        if (gameData != null)
+        {
+            LobbyAction lobbyAction = new LobbyAction(LobyActionType.START_GAME, gameData.GameID);
+            connection.SendData(lobbyAction.GetJson());
+        }
     }
 
     /// <summary>

@@ -62,4 +62,10 @@ public class MinimapCamHandler : MonoBehaviour
         else transform.rotation = Quaternion.Euler(new Vector3(90,playerTransform.rotation.eulerAngles.y,0));
     }
 
+    void OnDestroy()
+    {
+        // The render texture made in Awake would otherwise outlive this camera.
+        Destroy(minimapTexture);
+    }
+
 }

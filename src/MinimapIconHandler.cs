@@ -26,16 +26,16 @@ public class MinimapIconHandler : MonoBehaviour
         switch (GetComponentInParent<MovePosController>().playerIndex)
         {
             case PlayerIndex.One:
-                spriteRenderer.color = new Color(50, 0, 0, 255);
+                spriteRenderer.color = new Color32(50, 0, 0, 255);
                 break;
             case PlayerIndex.Two:
-                spriteRenderer.color = new Color(0, 0, 50, 255);
+                spriteRenderer.color = new Color32(0, 0, 50, 255);
                 break;
             case PlayerIndex.Three:
-                spriteRenderer.color = new Color(50, 0, 50, 255);
+                spriteRenderer.color = new Color32(50, 0, 50, 255);
                 break;
             case PlayerIndex.Four:
-                spriteRenderer.color = new Color(0, 50, 0, 255);
+                spriteRenderer.color = new Color32(0, 50, 0, 255);
                 break;
         }
     }

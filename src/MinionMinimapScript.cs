@@ -73,7 +73,7 @@ public class MinionMinimapScript : MonoBehaviour
         else
         {
             yield return new WaitForSeconds(1f);
-            UpdatePlayerIndex();
+            StartCoroutine(UpdatePlayerIndex());
         }
     }
 }

@@ -75,7 +75,10 @@ public class WebConnection : MonoBehaviour
 	{
 		if(messages.Count > 0 && inputActive)
 		{
-            String message = messages.Dequeue();
+            String message;
+            // The reader thread adds to the same queue.
+            lock (messages)
+                message = messages.Dequeue();
             DomainObjectWrapper domainObjectWrapper = serializer.ParseJSON(message);
             DomainObject domainObject = domainObjectWrapper.DomainObject;
             string label = domainObjectWrapper.Label;
@@ -152,7 +155,8 @@ public class WebConnection : MonoBehaviour
                 break;
 
             if(data != "")
-                messages.Enqueue( data );
+                lock (messages)
+                    messages.Enqueue( data );
         }
     }
 

@@ -38,6 +38,8 @@ public class flashScript : MonoBehaviour
 
         lastFlashCall = 0;
         currentFlashDuration = 0;
+        flashBrightestTimestamp = flashDuration * flashBrightest;
+        flashReturnPointTimestamp = flashDuration * flashReturnPoint;
 
         // Update stays off until something enables the component.
         enabled = false;
@@ -47,7 +49,7 @@ public class flashScript : MonoBehaviour
     {
         currentFlashDuration = 0;
 
-        // Timestamps are only computed in OnValidate, so they follow from serialized values edited
+        // Timestamps are computed in Start and again here, so they follow serialized values edited
         // in the editor; e.g. duration 1 with 0.5 peaks at 0.5 seconds.
         flashBrightestTimestamp = flashDuration * flashBrightest;
         flashReturnPointTimestamp = flashDuration * flashReturnPoint;
@@ -76,7 +78,7 @@ public class flashScript : MonoBehaviour
         {
             float elapsedTime = Time.time - lastFlashCall;
             // Accumulates real time since the last call; with 0.5 and 0.5 the alpha rises 0 to 1
-            // over the first half, then falls from 0.5 to 0.
+            // over the first half, then falls from 1 to 0.
             currentFlashDuration += elapsedTime;
         }
         lastFlashCall = Time.time;
@@ -91,7 +93,7 @@ public class flashScript : MonoBehaviour
             }
             else if (currentFlashDuration > flashReturnPointTimestamp)
             {
-                float newAlpha = Mathf.Clamp(1f - (currentFlashDuration / flashDuration), 0f, 1f);
+                float newAlpha = Mathf.Clamp(1f - ((currentFlashDuration - flashReturnPointTimestamp) / (flashDuration - flashReturnPointTimestamp)), 0f, 1f);
 
                 mrsMat.color = new Color(startColor.r, startColor.g, startColor.b, newAlpha);
             }

@@ -21,7 +21,7 @@ public class HudTests
 
         Assert.Equal(14, GameObject.Find("SoldierEnemy: 0").transform.Find("Minimap Marker").gameObject.layer);
         Assert.Equal(15, ownToy.transform.Find("Minimap Marker").gameObject.layer);
-        Assert.Equal(new Color(0, 0, 50, 255), own.transform.Find("Minimap Icon").GetComponent<SpriteRenderer>().color);
+        Assert.Equal(new Color32(0, 0, 50, 255), own.transform.Find("Minimap Icon").GetComponent<SpriteRenderer>().color);
     }
 
     [Fact]
@@ -39,6 +39,21 @@ public class HudTests
 
         Assert.DoesNotContain("Exception", log);
         Assert.Null(canvas.transform.parent);
+    }
+
+    [Fact]
+    public void BoostFlash_FadesInWhenTheBoostIsReadyAgain()
+    {
+        Playing(1, 1, 2);
+        var own = Player(1);
+        var flash = own.GetComponentInChildren<flashScript>();
+        Press(KeyCode.Space);
+        for (int i = 0; i < 300 && !flash.enabled; i++)
+            Frames(1);
+
+        Frames(6);
+
+        Assert.InRange(flash.GetComponent<MeshRenderer>().material.color.a, 0.3f, 0.5f);
     }
 
     [Fact]

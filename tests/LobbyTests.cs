@@ -52,6 +52,10 @@ public class LobbyTests
         Assert.False(Find<Button>("Add Player").interactable);
 
         Click("Remove Player");
+        Assert.True(Find<Button>("Add Player").interactable);
+        Click("Remove Player");
+        Click("Add Player");
+        Assert.True(Find<Button>("Remove Player").interactable);
         Click("Prev Map");
         var config = JsonUtility.FromJson<JsonLobbyConfig>(wire.Sent("LA0").Last().Substring(4)).config;
         Assert.Equal(3, config.maxPlayers);

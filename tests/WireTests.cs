@@ -134,9 +134,11 @@ public class WireTests
         Assert.Equal("LA0:{\"action\":\"quit-game\",\"gameID\":3}", new LobbyAction(LobyActionType.QUIT_GAME, 3).GetJson());
         Assert.Equal("LA0:{\"action\":\"set-game-config\",\"gameID\":3,\"config\":{\"maxPlayers\":2,\"gameMap\":\"fun-fun-island\"}}",
             new LobbyAction(3, new GameConfig(2, "fun-fun-island")).GetJson());
-        // A parsed "join-game" always carries a game id, so it reads as JOIN_GAME.
+        // A parsed "join-game" with the -1 sentinel is a find; with a game id it is a join.
         var parsed = new LobbyAction(new JsonLobbyAction(LobyActionType.FIND_GAME));
-        Assert.Equal(LobyActionType.JOIN_GAME, parsed.GetAction());
-        Assert.Equal(-1, parsed.GetGameID());
+        Assert.Equal(LobyActionType.FIND_GAME, parsed.GetAction());
+        Assert.Null(parsed.GetGameID());
+        var join = new LobbyAction(new JsonLobbyAction(LobyActionType.JOIN_GAME, 4));
+        Assert.Equal((LobyActionType.JOIN_GAME, 4), (join.GetAction(), join.GetGameID().Value));
     }
 }

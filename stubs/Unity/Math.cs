@@ -281,6 +281,15 @@ namespace UnityEngine
         public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
     }
 
+    public struct Color32
+    {
+        public byte r, g, b, a;
+
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+    }
+
     [Serializable]
     public struct Rect
     {
