@@ -649,16 +649,16 @@ public class MovePosController : MonoBehaviour
             if (forwardInput < 0 && isBoosting)
             {
                 actualSpeed += forwardInput * accelSpeed;
-                // During a boost the speed stays between minBoostMultiplier and boostMultiplier
-                // times the boosted maxSpeed. Braking can only slow the car down to that floor.
-                actualSpeed = Mathf.Clamp(actualSpeed, maxSpeed * minBoostMultiplier, maxSpeed * boostMultiplier);
+                // During a boost the speed stays between the boosted maxSpeed and minBoostMultiplier
+                // times it. Braking can only slow the car down to that floor.
+                actualSpeed = Mathf.Clamp(actualSpeed, maxSpeed * minBoostMultiplier, maxSpeed);
                 SoundHandler.Instance.BoostSound(0);
             }
             else if (forwardInput >= 0 && isBoosting)
             {
                 // With no braking input, a boost keeps accelerating up to its cap.
                 actualSpeed += 1 * accelSpeed;
-                actualSpeed = Mathf.Clamp(actualSpeed, maxSpeed * minBoostMultiplier, maxSpeed * boostMultiplier);
+                actualSpeed = Mathf.Clamp(actualSpeed, maxSpeed * minBoostMultiplier, maxSpeed);
                 SoundHandler.Instance.BoostSound(1);
             }
 

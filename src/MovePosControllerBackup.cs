@@ -469,16 +469,16 @@ public class MovePosControllerBackup : MonoBehaviour {
             }
 
             // While boosting, braking lowers speed but never below maxSpeed * minBoostMultiplier;
-            // any other input keeps accelerating up to maxSpeed * boostMultiplier.
+            // any other input keeps accelerating up to the boosted maxSpeed.
             if (forwardInput < 0 && isBoosting == true) {
                 actualSpeed += forwardInput * accelSpeed;
-                // Boost already raised maxSpeed, so this cap is boostMultiplier squared times the
-                // base speed: a base of 20 with a multiplier of 1.5 caps at 45.
-                actualSpeed = Mathf.Clamp(actualSpeed, maxSpeed * minBoostMultiplier, maxSpeed * boostMultiplier);
+                // Boost already raised maxSpeed to the base speed times boostMultiplier, so that is
+                // the cap: a base of 20 with a multiplier of 1.5 caps at 30.
+                actualSpeed = Mathf.Clamp(actualSpeed, maxSpeed * minBoostMultiplier, maxSpeed);
             }
             else if (forwardInput >= 0 && isBoosting == true) {
                 actualSpeed += 1 * accelSpeed;
-                actualSpeed = Mathf.Clamp(actualSpeed, maxSpeed * minBoostMultiplier, maxSpeed * boostMultiplier);
+                actualSpeed = Mathf.Clamp(actualSpeed, maxSpeed * minBoostMultiplier, maxSpeed);
             }
 
             movement = transform.forward * actualSpeed * Time.fixedDeltaTime;

@@ -159,7 +159,6 @@ public class WorldManager : MonoBehaviour
                         PlayerSpawn playerSpawn = playerBase.GetComponent<PlayerSpawn>();
                         player.transform.position = playerSpawn.GetSpawnLocation();
                         player.transform.eulerAngles = playerSpawn.spawnRotation;
-                        player.transform.LookAt(playerSpawn.spawnRotation);
                         player.GetComponent<Player>().playerBase = playerBase.gameObject;
                         playerBase.player = player.GetComponent<Player>();
                         break;

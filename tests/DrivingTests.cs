@@ -40,12 +40,17 @@ public class DrivingTests
     [Fact]
     public void Boost_RaisesTheCapForItsDurationThenCoolsDown()
     {
-        Playing(1, 1, 2);
-        var own = Player(1);
+        // Player 2 boosts from its base along a lane that the neutral enemies do not block.
+        Playing(2, 1, 2);
+        var own = Player(2);
 
+        Input.SetKey(KeyCode.W, true);
         Press(KeyCode.Space);
         Assert.True(own.isBoosting);
         Assert.Equal(2250, own.maxSpeed);
+        Seconds(0.5f);
+        Assert.Equal(2250, own.playerAnim.GetFloat("ActualSpeed"));
+        Input.SetKey(KeyCode.W, false);
 
         Seconds(1.6f);
         Assert.False(own.isBoosting);

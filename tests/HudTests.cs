@@ -44,8 +44,9 @@ public class HudTests
     [Fact]
     public void BoostFlash_FadesInWhenTheBoostIsReadyAgain()
     {
-        Playing(1, 1, 2);
-        var own = Player(1);
+        // Player 2 boosts from its base along a lane that the neutral enemies do not block.
+        Playing(2, 1, 2);
+        var own = Player(2);
         var flash = own.GetComponentInChildren<flashScript>();
         Press(KeyCode.Space);
         for (int i = 0; i < 300 && !flash.enabled; i++)

@@ -57,6 +57,7 @@ public class MapTests
 
         Assert.Equal(0, Player(2).GetComponent<Player>().playerBase.GetComponent<PlayerBase>().playerNumber);
         Assert.Equal(1, Player(1).GetComponent<Player>().playerBase.GetComponent<PlayerBase>().playerNumber);
+        Assert.Equal(Player(1).GetComponent<Player>().playerBase.GetComponent<PlayerSpawn>().spawnRotation, Player(1).transform.eulerAngles);
         Assert.Same(Player(2).GetComponent<Player>(), Player(2).GetComponent<Player>().playerBase.GetComponent<PlayerBase>().player);
         Assert.True(Player(2).PlayerController);
         Assert.False(Player(1).PlayerController);
