@@ -6,7 +6,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Jobs 7, 8 and 9: the spawner's choice, the base's vaults, the scrap menu and the toy factory.
+/// The spawner's choice, the base's vaults, the scrap menu and the toy factory.
 /// </summary>
 public class BaseTests
 {

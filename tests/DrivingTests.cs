@@ -3,7 +3,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Job 5: driving, boost, aim and camera of the own player.
+/// Driving, boost, aim and camera of the own player.
 /// </summary>
 public class DrivingTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Job 11: the spinning top and the roaming puncher.
+/// The spinning top and the roaming puncher.
 /// </summary>
 public class EnemyTests
 {

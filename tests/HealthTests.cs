@@ -6,7 +6,7 @@ using static Harness;
 using static ToyTests;
 
 /// <summary>
-/// Job 10: health and death of players, walls and vaults, shared with HD0 and VD0.
+/// Health and death of players, walls and vaults, shared with HD0 and VD0.
 /// </summary>
 public class HealthTests
 {

@@ -4,7 +4,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Jobs 14 and 15: minimap icons, distance fading and the digit validator.
+/// Minimap icons, distance fading and the digit validator.
 /// </summary>
 public class HudTests
 {

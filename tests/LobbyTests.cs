@@ -5,7 +5,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Jobs 1 and 2: login and the lobby, through the menu scene's buttons.
+/// Login and the lobby, through the menu scene's buttons.
 /// </summary>
 public class LobbyTests
 {

@@ -4,7 +4,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Job 13: local play without a server.
+/// Local play without a server.
 /// </summary>
 public class LocalTests
 {

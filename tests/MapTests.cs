@@ -4,7 +4,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Jobs 3 and 4: the arena map and the players at their bases.
+/// The arena map and the players at their bases.
 /// </summary>
 public class MapTests
 {

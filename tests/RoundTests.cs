@@ -4,7 +4,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Job 12: the round clock and the end-of-round statistics.
+/// The round clock and the end-of-round statistics.
 /// </summary>
 public class RoundTests
 {

@@ -7,7 +7,7 @@ using Xunit;
 using static Harness;
 
 /// <summary>
-/// Jobs 6 and 7: toys spawned, shared and killed; toys lifting an item and carrying it home.
+/// Toys spawned, shared and killed; toys lifting an item and carrying it home.
 /// </summary>
 public class ToyTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The TAG:json wire format that every networked job rests on.
+/// The TAG:json wire format that the networked game rests on.
 /// </summary>
 public class WireTests
 {
