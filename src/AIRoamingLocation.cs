@@ -30,9 +30,6 @@ public class AIRoamingLocation
     /// </summary>
     public AIRoamingLocation(JsonAIRoamingLocation blockLocation)
     {
-        this.gameID = this.gameID;
-        this.playerID = this.playerID;
-
         this.ID = blockLocation.index;
         this.Position = blockLocation.position;
     }

@@ -452,7 +452,7 @@ public class MapGenerator : MonoBehaviour
         // Box-Muller normal noise is scaled by a random integer in [-mapToughness, mapToughness),
         // even for cells near bases, then clamped to 0..10 and rounded. Example: toughness 5,
         // factor 3 and normal 0.8 give 7.4, which rounds to 7.
-        pscore = Mathf.RoundToInt((float)Mathf.Clamp((float)(toughness + Random.Range(-mapToughness, mapToughness) * randStdNormal), 0, 10));
+        pscore = Mathf.RoundToInt(Mathf.Clamp((float)(toughness + Random.Range(-mapToughness, mapToughness) * randStdNormal), 0, 10));
 
         save = pscore;
 

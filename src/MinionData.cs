@@ -57,7 +57,6 @@ public class MinionData
         this.playerID = player;
         this.minionID = GetFreeMinionID(player);
         this.minionType = type;
-        this.path = new Vector3(0, 0, 0);
         this.path = path;
         if (this.minionID == -1)
         {

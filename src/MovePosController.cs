@@ -467,7 +467,6 @@ public class MovePosController : MonoBehaviour
                 // 10 / 10 = 1, the whole maxDriftAngle.
                 float driftRatio = drift / driftMaxDiff;
                 float driftSpeed = maxDriftAngle * driftRatio * turnInput;
-                float tempDriftSpeed;
 
                 float current = carStartRot.eulerAngles.y + driftSpeed;
 
@@ -482,9 +481,8 @@ public class MovePosController : MonoBehaviour
                 {
                     currentAngleDrift = maxDriftAngle;
                 }
-                tempDriftSpeed = turnInput;
                 //Is drfiting backwards and turning the other way
-                if ((tempDriftSpeed < 0 && lastDriftDir > 0) || (tempDriftSpeed > 0 && lastDriftDir < 0))
+                if ((turnInput < 0 && lastDriftDir > 0) || (turnInput > 0 && lastDriftDir < 0))
                 {
                     currentAngleDrift = Mathf.MoveTowards(currentAngleDrift, 0, driftStepSpeed * 10);
                 }
@@ -517,10 +515,8 @@ public class MovePosController : MonoBehaviour
 
                 float currentAngleDrift = Mathf.DeltaAngle(0, carGameObject.transform.localEulerAngles.y);
 
-                float driftspeedState;
-                driftspeedState = turnInput;
                 //Is drfiting backwards and turning the other way
-                if ((driftspeedState < 0 && lastDriftDir > 0) || (driftspeedState > 0 && lastDriftDir < 0))
+                if ((turnInput < 0 && lastDriftDir > 0) || (turnInput > 0 && lastDriftDir < 0))
                 {
                     currentAngleDrift = Mathf.MoveTowards(currentAngleDrift, 0, driftStepSpeed * 10);
                 }
@@ -714,7 +710,7 @@ public class MovePosController : MonoBehaviour
     /// </summary>
     public IEnumerator StopBoosting()
     {
-        if ((boostCoroutine) == null)
+        if (boostCoroutine == null)
             yield break;
 
         StopCoroutine(boostCoroutine);
@@ -821,7 +817,7 @@ public class MovePosController : MonoBehaviour
                     || Input.GetKeyDown(KeyCode.K)
                     && WorldManager.Instance.GetClientID() == playerId)
                 {
-                    GameObject newToy = SpawnToy(currentToy);
+                    SpawnToy(currentToy);
                 }
             }
             else
@@ -840,7 +836,7 @@ public class MovePosController : MonoBehaviour
                 }
                 if (Input.GetKeyDown(KeyCode.Mouse0) && WorldManager.Instance.GetClientID() == playerId)
                 {
-                    GameObject newToy = SpawnToy(currentToy);
+                    SpawnToy(currentToy);
                 }
                 if (Input.GetKeyDown(KeyCode.Mouse2) && WorldManager.Instance.GetClientID() == playerId)
                 {
@@ -1010,7 +1006,7 @@ public class MovePosController : MonoBehaviour
     {
 
         ray = new Ray(aim.transform.position, Vector3.down);
-        if ((Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Aim"))))
+        if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Aim")))
         {
             hitColliders = Physics.OverlapSphere(hit.point, sphereSize);
         }
@@ -1030,7 +1026,7 @@ public class MovePosController : MonoBehaviour
                     SoundHandler.Instance.PlayMinionCalledSound(coli, coli.gameObject.GetComponent<Soldier>());
                 }
             }
-            else if ((coli.transform.tag == "Item"))
+            else if (coli.transform.tag == "Item")
             {
                 foreach (Transform item in coli.GetComponent<Item>().rotatingObject.transform)
                 {
@@ -1069,7 +1065,7 @@ public class MovePosController : MonoBehaviour
         else if (currentToy == 0 && inReverse)
         {
             currentToy = scrPlayer.toys.Count - 1;
-            troopSelectorAnim.SetInteger("TroopNumber", (currentToy));
+            troopSelectorAnim.SetInteger("TroopNumber", currentToy);
         }
         else if (inReverse)
         {

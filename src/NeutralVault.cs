@@ -98,7 +98,6 @@ public class NeutralVault : MonoBehaviour {
 
         Vector3 vaultPos = transform.position;
         Vector3 vaultForward = transform.forward;
-        Quaternion vaultRot = transform.rotation;
         float offset = 5f;
         Vector3 spawnPos = vaultPos + vaultForward * offset;
 

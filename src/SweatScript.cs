@@ -22,8 +22,8 @@ public class SweatScript : MonoBehaviour
         system_R.transform.parent = this.gameObject.transform;
 
         system_L.transform.localPosition = new Vector3(headWidth, 0f, 0f);
-        // Equals -headWidth, which places the right drop opposite the left one.
-        system_R.transform.localPosition = new Vector3(headWidth-(headWidth*2), 0f, 0f);
+        // The right drop sits opposite the left one.
+        system_R.transform.localPosition = new Vector3(-headWidth, 0f, 0f);
         
         // Negative x scale mirrors the right drop against the left one.
         system_R.transform.localScale = new Vector3(system_L.transform.localScale.x *-1,system_L.transform.localScale.y, system_L.transform.localScale.z );

@@ -117,7 +117,6 @@ public class Vault : MonoBehaviour {
         // Calculate the position outside the vault
         Vector3 vaultPosition = transform.position;
         Vector3 vaultForward = transform.forward;
-        Quaternion vaultRotation = transform.rotation;
 
         float spawnDistance = 5f; // Adjust as needed (should be outside of the collider)
 
