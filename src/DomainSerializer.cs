@@ -33,31 +33,31 @@ public class DomainSerializer
 
 		switch (label)
 		{
-			case "BL0":
+			case PlayerLocation.TAG:
 				domainObject = JsonUtility.FromJson<JsonBlockLocation>(data);
 				break;
 			case PlayerMovement.TAG:
 				domainObject = JsonUtility.FromJson<JsonPlayerMovement>(data);
 				break;
-			case "CD0":
+			case ClientData.TAG:
 				domainObject = JsonUtility.FromJson<JsonClientData>(data);
 				break;
-			case "GD0":
+			case GameData.TAG:
 				domainObject = JsonUtility.FromJson<JsonGameData>(data);
 				break;
-			case "AI0":
+			case AIRoamingLocation.TAG:
 				domainObject = JsonUtility.FromJson<JsonAIRoamingLocation>(data);
 				break;
-			case "LA0":
+			case LobbyAction.TAG:
 				domainObject = JsonUtility.FromJson<JsonLobbyAction>(data);
 				break;
 			case RoundData.TAG:
 				domainObject = JsonUtility.FromJson<JsonRoundData>(data);
 				break;
-			case "MD0":
+			case MinionBundle.TAG:
 				domainObject = JsonUtility.FromJson<JsonMinionBundle>(data);
 				break;
-			case "MG0":
+			case MapData.TAG:
 				domainObject = JsonUtility.FromJson<JsonMapData>(data);
 				break;
 			case VaultData.TAG:
@@ -66,7 +66,7 @@ public class DomainSerializer
 			case StatisticData.TAG:
 				domainObject = JsonUtility.FromJson<JsonStatisticData>(data);
 				break;
-			case "HD0":
+			case HealthData.TAG:
 				domainObject = JsonUtility.FromJson<JsonHealthData>(data);
 				break;
 			// Unknown tags throw rather than return null, so Update never receives a null wrapper.

@@ -85,25 +85,25 @@ public class WebConnection : MonoBehaviour
 
             switch (label)
             {
-                case "CD0":
+                case ClientData.TAG:
                     PlayerData = new ClientData((JsonClientData)domainObject);
                     break;
-                case "BL0":
+                case PlayerLocation.TAG:
                     worldManager.UpdatePlayer(new PlayerLocation((JsonBlockLocation)domainObject));
                     break;
                 case PlayerMovement.TAG:
                     worldManager.UpdatePlayer(new PlayerMovement((JsonPlayerMovement)domainObject));
                     break;
-                case "GD0":
+                case GameData.TAG:
                     menuScript.SetGameData(new GameData((JsonGameData)domainObject),PlayerData);
                     break;
-                case "AI0":
+                case AIRoamingLocation.TAG:
                     worldManager.UpdateAI(new AIRoamingLocation((JsonAIRoamingLocation)domainObject));
                     break;
                 case RoundData.TAG:
                     roundManager.SetTimer(new RoundData((JsonRoundData)domainObject));
                     break;
-                case "LA0":
+                case LobbyAction.TAG:
                     LobbyAction lobbyAction = new LobbyAction((JsonLobbyAction)domainObject);
                     if (lobbyAction.GetAction() == LobyActionType.START_GAME)
                     {
@@ -114,11 +114,11 @@ public class WebConnection : MonoBehaviour
                         menuScript.StartGame(lobbyAction);
                     }
                     break;
-                case "MD0":
+                case MinionBundle.TAG:
                     MinionBundle minionBundle = new MinionBundle((JsonMinionBundle)domainObject);
                     WorldManager.Instance.ReceiveMinionBundle(minionBundle);
                     break;
-                case "MG0":
+                case MapData.TAG:
                     MapData mapData = new MapData((JsonMapData)domainObject);
                     mapGenerator.ReadMapData(mapData.mapString);
                     break;
@@ -130,7 +130,7 @@ public class WebConnection : MonoBehaviour
                     StatisticData sd = new StatisticData((JsonStatisticData)domainObject);
                     roundManager.ReceivedStats(sd);
                     break;
-                case "HD0":
+                case HealthData.TAG:
                     HealthData healthData = new HealthData((JsonHealthData)domainObject);
                     worldManager.HandleHealthData(healthData);
                     break;
