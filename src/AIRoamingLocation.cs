@@ -28,10 +28,10 @@ public class AIRoamingLocation
     /// <summary>
     /// Only the index and position are taken from the message, and both ids remain 0.
     /// </summary>
-    public AIRoamingLocation(JsonAIRoamingLocation blockLocation)
+    public AIRoamingLocation(JsonAIRoamingLocation roamingLocation)
     {
-        this.ID = blockLocation.index;
-        this.Position = blockLocation.position;
+        this.ID = roamingLocation.index;
+        this.Position = roamingLocation.position;
     }
 
     public string GetJson()

@@ -10,9 +10,9 @@ public class JsonMapData : DomainObject
     public string mapString;
     public int gameID;
     public JsonMapData() { }
-    public JsonMapData(string map, int ID)
+    public JsonMapData(string map, int gameID)
     {
         this.mapString = map;
-        this.gameID = ID;
+        this.gameID = gameID;
     }
 }

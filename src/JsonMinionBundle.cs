@@ -26,9 +26,9 @@ public class JsonMinionBundle : DomainObject
         this.path = new string[0];
     }
 
-    public JsonMinionBundle(int ID, int player, int[] minion, int[] type, string[] path)
+    public JsonMinionBundle(int gameID, int player, int[] minion, int[] type, string[] path)
     {
-        this.gameID = ID;
+        this.gameID = gameID;
         this.playerID = player;
         this.minionID = minion;
         this.minionType = type;

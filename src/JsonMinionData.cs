@@ -21,9 +21,9 @@ public class JsonMinionData : DomainObject
         this.path = new Vector3();
     }
 
-    public JsonMinionData(int ID, int player, int minion, int type, Vector3 path)
+    public JsonMinionData(int gameID, int player, int minion, int type, Vector3 path)
     {
-        this.gameID = ID;
+        this.gameID = gameID;
         this.playerID = player;
         this.minionID = minion;
         this.minionType = type;

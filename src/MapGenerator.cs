@@ -144,8 +144,8 @@ public class MapGenerator : MonoBehaviour
 
         // Snapshot taken before bases are removed below, so each P index is the base's position in
         // the trimmed playerCells order.
-        HexCell[] test = new HexCell[4];
-        playerCells.CopyTo(test);
+        HexCell[] playerCellOrder = new HexCell[4];
+        playerCells.CopyTo(playerCellOrder);
 
 
         int mean = 0;
@@ -167,7 +167,7 @@ public class MapGenerator : MonoBehaviour
                         HexCell selectedHex = playerCells[ind];
                         // P tokens index playerCells, which CreatePlayerHex reads the same way on
                         // the receiving side.
-                        mapData += $"P{System.Array.IndexOf(test, selectedHex)},";
+                        mapData += $"P{System.Array.IndexOf(playerCellOrder, selectedHex)},";
                         hexGrid.CreateCell(x, z, i++, selectedHex);
                         playerCells.Remove(playerCells[ind]);
                     }

@@ -36,13 +36,13 @@ public class MinionBundle
         this.path = new string[0];
     }
 
-    public MinionBundle(JsonMinionBundle minionPaths)
+    public MinionBundle(JsonMinionBundle data)
     {
-        this.gameID = minionPaths.gameID;
-        this.playerID = minionPaths.playerID;
-        this.minionID = minionPaths.minionID;
-        this.minionType = minionPaths.minionType;
-        this.path = minionPaths.path;
+        this.gameID = data.gameID;
+        this.playerID = data.playerID;
+        this.minionID = data.minionID;
+        this.minionType = data.minionType;
+        this.path = data.path;
     }
 
     /// <summary>

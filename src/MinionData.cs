@@ -80,13 +80,13 @@ public class MinionData
 
     }
 
-    public MinionData(JsonMinionData minionPaths)
+    public MinionData(JsonMinionData data)
     {
-        this.gameID = minionPaths.gameID;
-        this.playerID = minionPaths.playerID;
-        this.minionID = minionPaths.minionID;
-        this.minionType = minionPaths.minionType;
-        this.path = minionPaths.path;
+        this.gameID = data.gameID;
+        this.playerID = data.playerID;
+        this.minionID = data.minionID;
+        this.minionType = data.minionType;
+        this.path = data.path;
     }
     
     /// <summary>

@@ -15,8 +15,8 @@ public class MovePosController : MonoBehaviour
     #region Variables
     #region Script references
     private Player scrPlayer;
-    private GameObject spawnedThief;
-    private Soldier spawnedThiefScript;
+    private GameObject spawnedToy;
+    private Soldier spawnedToyScript;
     #endregion
 
     #region GameobjectReferences
@@ -883,47 +883,47 @@ public class MovePosController : MonoBehaviour
 
             // The pool is round robin: the front minion is taken and put straight back at the end.
             // Once all are in use, the oldest is repositioned and reused.
-            spawnedThief = minionPoolDictionary[tag].Dequeue();
+            spawnedToy = minionPoolDictionary[tag].Dequeue();
             // The minion appears at spawnOffset rotated by the player's heading, with its height
             // taken from spawnOffset.y directly rather than rotated.
-            spawnedThief.transform.position = new Vector3((transform.rotation * spawnOffset).x,
+            spawnedToy.transform.position = new Vector3((transform.rotation * spawnOffset).x,
             spawnOffset.y, (transform.rotation * spawnOffset).z) + transform.position;
-            spawnedThief.transform.rotation = Quaternion.identity;
-            spawnedThief.SetActive(true);
-            minionPoolDictionary[tag].Enqueue(spawnedThief);
-            spawnedThiefScript = spawnedThief.GetComponent<Soldier>();
+            spawnedToy.transform.rotation = Quaternion.identity;
+            spawnedToy.SetActive(true);
+            minionPoolDictionary[tag].Enqueue(spawnedToy);
+            spawnedToyScript = spawnedToy.GetComponent<Soldier>();
             switch (currentToy)
             {
                 case 0:
-                    spawnedThiefScript.toyType = Soldier.ToyType.Thief;
+                    spawnedToyScript.toyType = Soldier.ToyType.Thief;
                     break;
 
                 case 1:
-                    spawnedThiefScript.toyType = Soldier.ToyType.Smuggler;
+                    spawnedToyScript.toyType = Soldier.ToyType.Smuggler;
                     break;
 
                 case 2:
-                    spawnedThiefScript.toyType = Soldier.ToyType.Highwayman;
+                    spawnedToyScript.toyType = Soldier.ToyType.Highwayman;
                     break;
 
                 default:
                     break;
             }
 
-            spawnedThiefScript.player = this.gameObject;
-            spawnedThiefScript.animator.SetInteger("AnimNumber", 1);
-            spawnedThiefScript.usesNavMesh = true;
-            spawnedThiefScript.ownMinion = true;
-            NavMeshAgent newDestination = spawnedThief.GetComponent<NavMeshAgent>();
-            newDestination.SetDestination(hit.point);
+            spawnedToyScript.player = this.gameObject;
+            spawnedToyScript.animator.SetInteger("AnimNumber", 1);
+            spawnedToyScript.usesNavMesh = true;
+            spawnedToyScript.ownMinion = true;
+            NavMeshAgent agent = spawnedToy.GetComponent<NavMeshAgent>();
+            agent.SetDestination(hit.point);
 
             // The minion's network data records the spawn point, which is read before the agent
             // moves. The minion ID is then copied onto the Soldier.
-            MinionData md = new MinionData(WorldManager.Instance.GetClientID(), currentToy, newDestination.transform.position);
-            md.SetGameObject(spawnedThief);
-            spawnedThiefScript.minionID = md.minionID;
-            spawnedThief.GetComponent<MinionController>().SetData(md);
-            SoundHandler.Instance.PlayMinionEmergingSound(spawnedThiefScript.toyType);
+            MinionData md = new MinionData(WorldManager.Instance.GetClientID(), currentToy, agent.transform.position);
+            md.SetGameObject(spawnedToy);
+            spawnedToyScript.minionID = md.minionID;
+            spawnedToy.GetComponent<MinionController>().SetData(md);
+            SoundHandler.Instance.PlayMinionEmergingSound(spawnedToyScript.toyType);
         }
         else
         {
@@ -932,7 +932,7 @@ public class MovePosController : MonoBehaviour
         scrPlayer.UpdateMinionAmounts();
         // When nothing spawned, this returns the last spawned minion, or null if none has spawned
         // yet.
-        return spawnedThief;
+        return spawnedToy;
     }
 
     #region MinionPooling
@@ -1028,12 +1028,12 @@ public class MovePosController : MonoBehaviour
             }
             else if (coli.transform.tag == "Item")
             {
-                foreach (Transform item in coli.GetComponent<Item>().rotatingObject.transform)
+                foreach (Transform child in coli.GetComponent<Item>().rotatingObject.transform)
                 {
-                    if (item.tag == "Toy" && (item.gameObject.GetComponent<Soldier>().player == gameObject))
+                    if (child.tag == "Toy" && (child.gameObject.GetComponent<Soldier>().player == gameObject))
                     {
-                        item.gameObject.GetComponentInChildren<Animator>().SetBool("isFollowing", true);
-                        SoundHandler.Instance.PlayMinionCalledSound(coli, item.gameObject.GetComponent<Soldier>());
+                        child.gameObject.GetComponentInChildren<Animator>().SetBool("isFollowing", true);
+                        SoundHandler.Instance.PlayMinionCalledSound(coli, child.gameObject.GetComponent<Soldier>());
                     }
 
                 }

@@ -13,8 +13,8 @@ using FMODUnity;
 /// </summary>
 public class MovePosControllerBackup : MonoBehaviour {
     private Player scrPlayer;
-    private GameObject spawnedThief;
-    private Soldier spawnedThiefScript;
+    private GameObject spawnedToy;
+    private Soldier spawnedToyScript;
     private Rigidbody rb;
     private Quaternion carStartRot;
     public GameObject carGameObject;
@@ -598,43 +598,43 @@ public class MovePosControllerBackup : MonoBehaviour {
             scrPlayer.troops[currentToy]--;
             // The spawn point is spawnOffset turned with the car in X and Z; its Y is added to the
             // car's height without rotation.
-            spawnedThief = Instantiate(scrPlayer.toys[currentToy], new Vector3((transform.rotation * spawnOffset).x, spawnOffset.y, (transform.rotation * spawnOffset).z) + transform.position, Quaternion.identity);
-            spawnedThiefScript = spawnedThief.GetComponent<Soldier>();
+            spawnedToy = Instantiate(scrPlayer.toys[currentToy], new Vector3((transform.rotation * spawnOffset).x, spawnOffset.y, (transform.rotation * spawnOffset).z) + transform.position, Quaternion.identity);
+            spawnedToyScript = spawnedToy.GetComponent<Soldier>();
             // toyType comes from the list index, so the order of toys must stay Thief, Smuggler,
             // Highwayman.
             switch (currentToy) {
                 case 0:
-                    spawnedThiefScript.toyType = Soldier.ToyType.Thief;
+                    spawnedToyScript.toyType = Soldier.ToyType.Thief;
                     break;
                 
                 case 1:
-                    spawnedThiefScript.toyType = Soldier.ToyType.Smuggler;
+                    spawnedToyScript.toyType = Soldier.ToyType.Smuggler;
                     break;
                 
                 case 2:
-                    spawnedThiefScript.toyType = Soldier.ToyType.Highwayman;
+                    spawnedToyScript.toyType = Soldier.ToyType.Highwayman;
                     break;
             }
-            spawnedThiefScript.player = gameObject;
-            spawnedThiefScript.animator.SetInteger("AnimNumber", 1);
-            spawnedThiefScript.usesNavMesh = true;
-            spawnedThiefScript.ownMinion = true;
+            spawnedToyScript.player = gameObject;
+            spawnedToyScript.animator.SetInteger("AnimNumber", 1);
+            spawnedToyScript.usesNavMesh = true;
+            spawnedToyScript.ownMinion = true;
             
             
-            NavMeshAgent nav = spawnedThief.GetComponent<NavMeshAgent>();
+            NavMeshAgent nav = spawnedToy.GetComponent<NavMeshAgent>();
             nav.SetDestination(info.point);
 
             // The minion data carries this client's ID and the navmesh destination so the spawn
             // can be sent to other players.
             MinionData md = new MinionData(WorldManager.Instance.GetClientID(), currentToy, nav.destination);
-            md.SetGameObject(spawnedThief);
+            md.SetGameObject(spawnedToy);
 
-            spawnedThiefScript.minionID = md.minionID;
+            spawnedToyScript.minionID = md.minionID;
             
             //minionNet
-            spawnedThief.GetComponent<MinionController>().SetData(md);
+            spawnedToy.GetComponent<MinionController>().SetData(md);
 
-            switch (spawnedThiefScript.toyType) {
+            switch (spawnedToyScript.toyType) {
                 case Soldier.ToyType.Highwayman:
                     RuntimeManager.PlayOneShot(HighwaymanEmergingEvent);
                     break;

@@ -103,15 +103,15 @@ public class SpinningTop : MonoBehaviour
                         Item item = other.transform.GetComponent<Item>();
 						if (item.toys.Count > 0 || item.positionToys.Count > 0)
 						{
-                            foreach (GameObject miniTop in item.positionToys)
+                            foreach (GameObject toy in item.positionToys)
                             {
-                                var toyAnim = miniTop.GetComponentInChildren<Animator>();
+                                var toyAnim = toy.GetComponentInChildren<Animator>();
                                 toyAnim.SetBool("isFollowing", true);
                             }
                             
-                            foreach (GameObject miniTop in item.toys)
+                            foreach (GameObject toy in item.toys)
                             {
-                                var toyAnim = miniTop.GetComponentInChildren<Animator>();
+                                var toyAnim = toy.GetComponentInChildren<Animator>();
                                 toyAnim.SetBool("isFollowing", true);
                             }
 						}

@@ -196,8 +196,8 @@ public class ToyFactoryMenu : MonoBehaviour
         minionAmountTexts[2].text = player.troops[1].ToString();
 
         // Per-type counts plus unitsBuilt minus deadUnits, shown as "total/max".
-        int selectedInt = player.thiefs + player.highwaymen + player.smugglers + player.unitsBuilt - player.deadUnits;
-        minionAmountTexts[3].text = selectedInt.ToString() + "/" + player.maxTroopsAmount.ToString();
+        int troopTotal = player.thiefs + player.highwaymen + player.smugglers + player.unitsBuilt - player.deadUnits;
+        minionAmountTexts[3].text = troopTotal.ToString() + "/" + player.maxTroopsAmount.ToString();
 
         woodTexts[0].text = player.common.ToString();
         plasticTexts[0].text = player.uncommon.ToString();

@@ -15,7 +15,7 @@ public class ToyTests
     {
         player.aimObject.transform.position = at + Vector3.up * 20;
         Press(KeyCode.Mouse0);
-        return Get<GameObject>(player, "spawnedThief");
+        return Get<GameObject>(player, "spawnedToy");
     }
 
     [Fact]
